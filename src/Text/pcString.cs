@@ -55,7 +55,7 @@ namespace Root.Text
 				}
 				else 
 				{
-                    nStart = cSearchIn.LastIndexOf(cSearchFor, nStart);
+                    nStart = nStart < 0 ? -1 : cSearchIn.LastIndexOf(cSearchFor, nStart);
 				} // fi
 
 				if (nStart < 0)
@@ -129,7 +129,7 @@ namespace Root.Text
 					break;
 				}
 
-				cOut = cOut + cToken;
+				cOut = cToken + cOut;
 				nLSoFar = nLSoFar + nTLen;
 
 				if ((!bPro) && ((nLSoFar + nParPath) <= nMaxLength))
