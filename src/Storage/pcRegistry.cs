@@ -144,9 +144,9 @@ namespace Root.Storage
 			
 			try
 			{
-				// CreateSubKey also creates a missing key here, so a read needs write access to
-				// the hive.
-				oReg =Registry.LocalMachine.CreateSubKey(Catalogue); 
+				// Opens the hive that Root names (RegistryHive has the same member names); CreateSubKey
+				// also creates a missing key here, so a read needs write access to that hive.
+				oReg =RegistryKey.OpenBaseKey((RegistryHive)Enum.Parse(typeof(RegistryHive), Root.ToString()), RegistryView.Default).CreateSubKey(Catalogue); 
 				if (oReg != null)
 				{
 					// A missing value returns the text "Error : Data miss", the same as an
