@@ -117,8 +117,11 @@ namespace System.Management
                     // The process ended while the list was read.
                     continue;
                 }
+                // stat reads "pid (name) state ...": the name may itself hold parentheses.
+                int open = state.IndexOf('(');
+                int close = state.LastIndexOf(')');
                 // A zombie has ended and waits only to be reaped.
-                if (state.Substring(state.LastIndexOf(')') + 2, 1) == "Z")
+                if (state[close + 2] == 'Z')
                 {
                     continue;
                 }
@@ -126,7 +129,7 @@ namespace System.Management
                 string path = ReadLink(folder + "/exe");
                 ManagementObject process = new ManagementObject("Win32_Process");
                 process["ProcessId"] = (uint)id;
-                process["Name"] = path == null ? state.Substring(state.IndexOf('(') + 1, state.LastIndexOf(')') - state.IndexOf('(') - 1) : Path.GetFileName(path);
+                process["Name"] = path == null ? state.Substring(open + 1, close - open - 1) : Path.GetFileName(path);
                 process["ExecutablePath"] = path == null ? null : path.Replace('/', '\\');
                 processes.Add(process);
             }
