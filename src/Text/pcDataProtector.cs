@@ -447,10 +447,12 @@ namespace Root.Text
 		/// The key used to process the file.</param>
 		private bool EncryptOrDecryptFile(string sInputFile, string sOutputFile, EncryptionAlgorithm algorithm, byte[] bytesKey, byte[] byteIV, CryptoAction Direction)
 		{
+			System.IO.FileStream fin = null;
+			System.IO.FileStream fout = null;
 			try
 			{
-				System.IO.FileStream fin = new System.IO.FileStream(sInputFile, System.IO.FileMode.Open, System.IO.FileAccess.Read);
-				System.IO.FileStream fout = new System.IO.FileStream(sOutputFile, System.IO.FileMode.OpenOrCreate, System.IO.FileAccess.Write);
+				fin = new System.IO.FileStream(sInputFile, System.IO.FileMode.Open, System.IO.FileAccess.Read);
+				fout = new System.IO.FileStream(sOutputFile, System.IO.FileMode.OpenOrCreate, System.IO.FileAccess.Write);
 				fout.SetLength(0);
 
 				byte[] bin = new byte[4096];
@@ -497,6 +499,17 @@ namespace Root.Text
 			catch (Exception exp)
 			{
 				throw new RootException("/pcDataProtector/EncryptOrDecryptFile/", exp.Message);
+			}
+			finally
+			{
+				if (fin != null)
+				{
+					fin.Close();
+				}
+				if (fout != null)
+				{
+					fout.Close();
+				}
 			}
 		}
 		

@@ -68,6 +68,11 @@ namespace Root.Tests
             protector.DecryptByFile(secret, back, EncryptionAlgorithm.Rijndael, "sixteen-byte-key", "sixteen-byte-iv!");
             Assert.Equal(File.ReadAllText(plain), File.ReadAllText(back));
 
+            // A wrong key fails at the last block, and both files are released all the same.
+            Assert.Throws<RootException>(() => protector.DecryptByFile(secret, back, EncryptionAlgorithm.Rijndael, "a-wrong-16-bytes", "sixteen-byte-iv!"));
+            File.Open(secret, FileMode.Open, FileAccess.ReadWrite, FileShare.None).Close();
+            File.Open(back, FileMode.Open, FileAccess.ReadWrite, FileShare.None).Close();
+
             Assert.Throws<RootException>(() => protector.EncryptByFile(Path.Combine(folder, "missing"), secret, EncryptionAlgorithm.Des, "8bytekey", "8byte-iv"));
             Directory.Delete(folder, true);
         }
