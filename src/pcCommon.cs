@@ -106,10 +106,11 @@ namespace Root
 		/// <param name="sFilePath">要儲存的檔案路徑</param>
 		public void SerializeToFile(object o, string sFilePath)
 		{
+			System.IO.FileStream fs = null;
 			try
 			{
 				BinaryFormatter fBinary = new BinaryFormatter();
-				System.IO.FileStream fs = new System.IO.FileStream(sFilePath, System.IO.FileMode.OpenOrCreate);
+				fs = new System.IO.FileStream(sFilePath, System.IO.FileMode.Create);
 
 				fBinary.Serialize(fs, o);	
 				fs.Close();
@@ -117,6 +118,13 @@ namespace Root
 			catch (Exception exp)
 			{
 				throw new Exception("/pcCommon/SerializeToFile", exp);
+			}
+			finally
+			{
+				if (fs != null)
+				{
+					fs.Close();
+				}
 			}
 		}
 
@@ -126,10 +134,11 @@ namespace Root
 		/// <param name="sFilePath">序列化的檔案路徑</param>
 		public object DeserializeFromFile(string sFilePath)
 		{
+			System.IO.FileStream fs = null;
 			try
 			{
 				BinaryFormatter fBinary = new BinaryFormatter();
-				System.IO.FileStream fs = new System.IO.FileStream(sFilePath, System.IO.FileMode.Open);
+				fs = new System.IO.FileStream(sFilePath, System.IO.FileMode.Open);
 
 				object o = fBinary.Deserialize(fs);
 				fs.Close();
@@ -138,6 +147,13 @@ namespace Root
 			catch (Exception exp)
 			{
 				throw new Exception("/pcCommon/DeserializeFromFile", exp);
+			}
+			finally
+			{
+				if (fs != null)
+				{
+					fs.Close();
+				}
 			}
 		}
 

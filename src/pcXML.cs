@@ -39,9 +39,10 @@ namespace Root
                     //產生 XML
                     //產生一個新的 XmlTextWriter 變數
                     //指名文件路徑與取 Unicode 做為該 XML 的編碼方式
+                    XmlTextWriter xmlTxtWrt = null;
                     try
                     {
-                        XmlTextWriter xmlTxtWrt =
+                        xmlTxtWrt =
                             new XmlTextWriter(sPath, System.Text.Encoding.Unicode);
 
                         //產生起始文件讓 XML 由此開始
@@ -67,6 +68,13 @@ namespace Root
                     {
                         throw (e);
                     }
+                    finally
+                    {
+                        if (xmlTxtWrt != null)
+                        {
+                            xmlTxtWrt.Close();
+                        }
+                    }
                 }
                 else
                 {
@@ -90,9 +98,10 @@ namespace Root
                     //產生 XML
                     //產生一個新的 XmlTextWriter 變數
                     //指名文件路徑與取 Unicode 做為該 XML 的編碼方式
+                    XmlTextWriter xmlTxtWrt = null;
                     try
                     {
-                        XmlTextWriter xmlTxtWrt =
+                        xmlTxtWrt =
                             new XmlTextWriter(sPath, System.Text.Encoding.Unicode);
 
                         //產生起始文件讓 XML 由此開始
@@ -118,6 +127,13 @@ namespace Root
                     {
                         throw (e);
                     }
+                    finally
+                    {
+                        if (xmlTxtWrt != null)
+                        {
+                            xmlTxtWrt.Close();
+                        }
+                    }
                 }
                 else
                 {
@@ -132,24 +148,24 @@ namespace Root
         //讀取 XML 的資料出來
         public static string[] SimpleXMLReader(string sPath)
         {
+            XmlTextReader tr = null;
             try
             {
-                XmlTextReader tr = new XmlTextReader(sPath);
+                tr = new XmlTextReader(sPath);
                 tr.XmlResolver = null;
-                string sValue = "";
+                ArrayList arValue = new ArrayList();
                 //處理讀取檔案的過程
                 while (tr.Read())
                 {
                     if (tr.NodeType == XmlNodeType.Text)
                     {
-                        sValue = sValue + "," + tr.Value;
+                        arValue.Add(tr.Value);
                     }
                 }
 
-                if (sValue != "")
+                if (arValue.Count > 0)
                 {
-                    sValue = sValue.Substring(1);
-                    return (sValue.Split(",".ToCharArray()));
+                    return ((string[])arValue.ToArray(typeof(string)));
                 }
                 else
                 {
@@ -159,6 +175,13 @@ namespace Root
             catch (System.Exception e)
             {
                 throw new RootException("/pcXML/SimpleXMLReader", e.Message);
+            }
+            finally
+            {
+                if (tr != null)
+                {
+                    tr.Close();
+                }
             }
         }
     }

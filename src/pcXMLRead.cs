@@ -36,7 +36,7 @@ namespace Root
             {
                 throw new RootException("XML/ReadInnerText", e.Message);
             }
-            return tNode.InnerText;
+            return tNode?.InnerText;
         }
 
         public string ReadInnerText(string sFilePath, string sPrefix, string sURL, string sXPath)
@@ -66,7 +66,7 @@ namespace Root
             {
                 throw new RootException("XML/ReadInnerText", e.Message);
             }
-            return tNode.InnerText;
+            return tNode?.InnerText;
         }
         //讀取 XML 屬性的資料
         //XML 中傳回的是來自於屬性值
@@ -97,7 +97,7 @@ namespace Root
                 throw new RootException("XML/ReadAttriValue", e.Message);
             }
 
-            return tNode.Attributes.GetNamedItem(sAttriName).Value ;
+            return tNode?.Attributes.GetNamedItem(sAttriName)?.Value;
         }
 
         public string ReadAttriValue(string sFilePath, string sPrefix, string sURL, string sXPath, string sAttriName)
@@ -127,7 +127,7 @@ namespace Root
                 throw new RootException("XML/ReadAttriValue", e.Message);
             }
 
-            return tNode.Attributes.GetNamedItem(sAttriName).Value;
+            return tNode?.Attributes.GetNamedItem(sAttriName)?.Value;
         }
 
         //讀取節點的相關資訊

@@ -37,6 +37,18 @@ namespace Root.Tests
             common.SerializeToFile(new ArrayList { "one", 2, new DateTime(2002, 2, 25) }, file);
             Assert.Equal(new ArrayList { "one", 2, new DateTime(2002, 2, 25) }, (ArrayList)common.DeserializeFromFile(file));
             Assert.Throws<Exception>(() => common.DeserializeFromFile(Path.Combine(folder, "missing.bin")));
+
+            // A smaller object leaves no bytes of the larger one behind it.
+            string fresh = Path.Combine(folder, "fresh.bin");
+            common.SerializeToFile("one", fresh);
+            common.SerializeToFile("one", file);
+            Assert.Equal(File.ReadAllBytes(fresh), File.ReadAllBytes(file));
+
+            // A failed save (this class is not serializable) or load releases the file.
+            Assert.Throws<Exception>(() => common.SerializeToFile(this, file));
+            File.Open(file, FileMode.Open, FileAccess.ReadWrite, FileShare.None).Close();
+            Assert.Throws<Exception>(() => common.DeserializeFromFile(file));
+            File.Open(file, FileMode.Open, FileAccess.ReadWrite, FileShare.None).Close();
         }
 
         [Fact]
@@ -58,16 +70,23 @@ namespace Root.Tests
         {
             string named = Path.Combine(folder, "named.xml");
             string plain = Path.Combine(folder, "plain.xml");
-            Assert.True(pcXML.SimpleXMLWrite(new ArrayList { "first", "second" }, "Root", "Row", named));
+            Assert.True(pcXML.SimpleXMLWrite(new ArrayList { "first", "second, with a comma" }, "Root", "Row", named));
             Assert.True(pcXML.SimpleXMLWrite(new ArrayList { "one" }, plain));
             Assert.False(pcXML.SimpleXMLWrite(new ArrayList(), plain));
             Assert.False(pcXML.SimpleXMLWrite(null, plain));
 
-            Assert.Equal(new[] { "first", "second" }, pcXML.SimpleXMLReader(named));
+            Assert.Equal(new[] { "first", "second, with a comma" }, pcXML.SimpleXMLReader(named));
             Assert.Equal(new[] { "one" }, pcXML.SimpleXMLReader(plain));
+            File.Open(plain, FileMode.Open, FileAccess.ReadWrite, FileShare.None).Close();
             Assert.Equal("first", new pcXML().ReadInnerText(named, "Row[1]"));
             Assert.Equal("one", new pcXML().ReadInnerText(plain, "Item"));
             Assert.Throws<RootException>(() => pcXML.SimpleXMLReader(Path.Combine(folder, "missing.xml")));
+
+            // A write that fails on a null item releases the file.
+            Assert.Throws<NullReferenceException>(() => pcXML.SimpleXMLWrite(new ArrayList { "one", null }, "Root", "Row", named));
+            File.Open(named, FileMode.Open, FileAccess.ReadWrite, FileShare.None).Close();
+            Assert.Throws<NullReferenceException>(() => pcXML.SimpleXMLWrite(new ArrayList { "one", null }, plain));
+            File.Open(plain, FileMode.Open, FileAccess.ReadWrite, FileShare.None).Close();
         }
 
         [Fact]
@@ -88,6 +107,14 @@ namespace Root.Tests
             Assert.Equal("beta", xml.ReadInnerText(spaced, "x", "urn:root", "x:add[@key='b']"));
             Assert.Equal("a", xml.ReadAttriValue(spaced, "x", "urn:root", "x:add[1]", "key"));
             Assert.Equal(2, xml.ReadNodes(spaced, "x", "urn:root", "x:add").Count);
+
+            // No matching node or attribute gives null.
+            Assert.Null(xml.ReadInnerText(plain, "remove"));
+            Assert.Null(xml.ReadAttriValue(plain, "remove", "value"));
+            Assert.Null(xml.ReadAttriValue(plain, "add", "missing"));
+            Assert.Null(xml.ReadInnerText(spaced, "x", "urn:root", "x:remove"));
+            Assert.Null(xml.ReadAttriValue(spaced, "x", "urn:root", "x:remove", "key"));
+            Assert.Null(xml.ReadAttriValue(spaced, "x", "urn:root", "x:add", "missing"));
 
             Assert.Throws<RootException>(() => xml.ReadInnerText(spaced, "x:add"));
             Assert.Throws<RootException>(() => xml.ReadNodes(plain, "add["));
