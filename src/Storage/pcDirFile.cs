@@ -125,8 +125,8 @@ namespace Root.Storage
 			cDub = @"\".ToCharArray();
 			array = cFileNameWithPath.Split(cDub);
 			cPath = array[0] + @"\...";
-			// Budget reserved once for the root and "..." prefix, e.g. "C:" gives 5.
-			ArrayLength = array[0].Length + 3;
+			// Budget reserved once for the root and "\..." prefix, e.g. "C:" gives 6.
+			ArrayLength = array[0].Length + 4;
 			cReturnValue = "";
 			total = cReturnValue.Length;
 			addedDivider = false;
@@ -287,20 +287,19 @@ namespace Root.Storage
 								break;
 							case pcDirFile.CreateDateBase.Month: // 日期基準
 								iKey = iKey + 21;
-								// With bOverWrite every level is deleted with its contents before
-								// being recreated, so a Cascade call also empties the year folder
-								// above the month.
+								// Only the last level is recreated empty with bOverWrite; the year
+								// folder above it keeps its other months.
 								sCreatePath = sRootPath + sY + @"\";
-								_CreateFolder(sCreatePath, bOverWrite);
+								_CreateFolder(sCreatePath, false);
 								sCreatePath = sRootPath + sY + @"\" + sM + @"\";
 								_CreateFolder(sCreatePath, bOverWrite);
 								break;
 							case pcDirFile.CreateDateBase.Day: // 日期基準
 								iKey = iKey + 22;
 								sCreatePath = sRootPath + sY + @"\";
-								_CreateFolder(sCreatePath, bOverWrite);
+								_CreateFolder(sCreatePath, false);
 								sCreatePath = sRootPath + sY + @"\" + sM + @"\";
-								_CreateFolder(sCreatePath, bOverWrite);
+								_CreateFolder(sCreatePath, false);
 								sCreatePath = sRootPath + sY + @"\" + sM + @"\" + sD + @"\";
 								_CreateFolder(sCreatePath, bOverWrite);
 								break;

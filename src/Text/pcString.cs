@@ -109,7 +109,7 @@ namespace Root.Text
 			string [] aPath = cFileNameWithPath.Split(charSaperator);
             
 			string cParPath = aPath [0] + "\\...";
-			int nParPath    = aPath [0].Length + 3;
+			int nParPath    = aPath [0].Length + 4;
 			
 			string cOut = "";
 			int nLSoFar = cOut.Length;

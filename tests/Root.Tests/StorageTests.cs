@@ -122,6 +122,7 @@ namespace Root.Tests
             pcDirFile.CreateFolderByDate(root, date, pcDirFile.CreateFolderType.Cascade, pcDirFile.CreateDateBase.Day, false);
             File.WriteAllText(Path.Combine(folder, "archive/keep.txt"), "");
             File.WriteAllText(Path.Combine(folder, "archive/2024/year.txt"), "");
+            Directory.CreateDirectory(Path.Combine(folder, "archive/2024/04"));
             File.WriteAllText(Path.Combine(folder, "archive/2024/03/05/day.txt"), "");
 
             pcDirFile.CreateFolderByDate(root, date, pcDirFile.CreateFolderType.Cascade, pcDirFile.CreateDateBase.Day, false);
@@ -129,7 +130,8 @@ namespace Root.Tests
 
             pcDirFile.CreateFolderByDate(root, date, pcDirFile.CreateFolderType.Cascade, pcDirFile.CreateDateBase.Month, true);
             Assert.True(File.Exists(Path.Combine(folder, "archive/keep.txt")));
-            Assert.False(File.Exists(Path.Combine(folder, "archive/2024/year.txt")));
+            Assert.True(File.Exists(Path.Combine(folder, "archive/2024/year.txt")));
+            Assert.True(Directory.Exists(Path.Combine(folder, "archive/2024/04")));
             Assert.False(Directory.Exists(Path.Combine(folder, "archive/2024/03/05")));
             Assert.True(Directory.Exists(Path.Combine(folder, "archive/2024/03")));
         }
