@@ -189,7 +189,7 @@ namespace Root
                 }
                 else
                 {
-                    mailMessage.From = "\""+ this._sSender +"\" "+_sMailFrom ;
+                    mailMessage.From = "\""+ this._sSender +"\" <"+_sMailFrom +">";
                 }
                 mailMessage.To = this._sMailTo;
                 mailMessage.Subject = this._sSubject;

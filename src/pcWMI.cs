@@ -187,7 +187,7 @@ namespace Root
                 ManagementScope scope = new ManagementScope(@"\\" + this._sLocation + @"\root\cimv2", this._ConnOption);
 
                 ManagementPath path = new ManagementPath("Win32_Process");
-                ObjectGetOptions options = new ObjectGetOptions(null, new TimeSpan(1000L), true);
+                ObjectGetOptions options = new ObjectGetOptions(null, TimeSpan.FromMilliseconds(1000), true);
                 ManagementClass classInstance = new
                 ManagementClass(scope, path, options);
 

@@ -44,7 +44,7 @@ namespace Root.Storage
 			
 			if (Catalogue.IndexOf(@"\\") > 0)
 			{
-				Catalogue.Replace(@"\\", @"\");
+				Catalogue = Catalogue.Replace(@"\\", @"\");
 			}
 			
 			try
@@ -139,7 +139,7 @@ namespace Root.Storage
 			
 			if (Catalogue.IndexOf(@"\\") > 0)
 			{
-				Catalogue.Replace(@"\\", @"\");
+				Catalogue = Catalogue.Replace(@"\\", @"\");
 			}
 			
 			try
