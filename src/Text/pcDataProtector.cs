@@ -49,15 +49,13 @@ namespace Root.Text
 		public string EncryptTextByMachine(string sPlainText)
 		{
 			DataProtector cp = new DataProtector(DataProtector.Store.USE_MACHINE_STORE);
-			string CipherText;
 
 			try 
 			{				
 				byte[] originalData = System.Text.Encoding.Default.GetBytes(sPlainText);
 				byte[] encData = cp.Encrypt(originalData, null);
-				CipherText = Convert.ToBase64String(encData);
 
-				return CipherText;
+				return Convert.ToBase64String(encData);
 			}
 			catch (Exception exp)
 			{
@@ -154,7 +152,7 @@ namespace Root.Text
 			
 			try
 			{
-				Encryptor aes = new Encryptor(algorithm);
+				Encryptor encryptor = new Encryptor(algorithm);
 				byte[] originalData = System.Text.Encoding.Default.GetBytes(sPlainText);
 
 				if (EncryptionAlgorithm.TripleDes == algorithm || EncryptionAlgorithm.Rijndael == algorithm)
@@ -176,15 +174,13 @@ namespace Root.Text
 					vecIV = System.Text.Encoding.ASCII.GetBytes(sIV);
 				}
 
-				aes.IV = vecIV;
-				encData = aes.Encrypt(originalData, byteKey);
+				encryptor.IV = vecIV;
+				encData = encryptor.Encrypt(originalData, byteKey);
 
 				System.Console.WriteLine("          密碼文字：" + Convert.ToBase64String(encData));
 				System.Console.WriteLine("初始化向量：" + Convert.ToBase64String(vecIV));
 
-				string str = Convert.ToBase64String(encData);
-
-				return str;
+				return Convert.ToBase64String(encData);
 			}
 			catch (RootException exp1)
 			{
@@ -212,7 +208,7 @@ namespace Root.Text
 			
 			try
 			{
-				Encryptor aes = new Encryptor(algorithm);
+				Encryptor encryptor = new Encryptor(algorithm);
 				byte[] originalData = System.Text.Encoding.Default.GetBytes(sPlainText);
 
 				if (EncryptionAlgorithm.TripleDes == algorithm || EncryptionAlgorithm.Rijndael == algorithm)
@@ -234,8 +230,8 @@ namespace Root.Text
 					vecIV = System.Text.Encoding.ASCII.GetBytes(sIV);
 				}
 
-				aes.IV = vecIV;
-				encData = aes.Encrypt(originalData, byteKey);
+				encryptor.IV = vecIV;
+				encData = encryptor.Encrypt(originalData, byteKey);
 
 				System.Console.WriteLine("          密碼文字：" + Convert.ToBase64String(encData));
 				System.Console.WriteLine("初始化向量：" + Convert.ToBase64String(vecIV));
@@ -274,7 +270,7 @@ namespace Root.Text
 
 			try
 			{
-				Decryptor aes = new Decryptor(algorithm);
+				Decryptor decryptor = new Decryptor(algorithm);
 				byte[] encData = Convert.FromBase64String(sCipherText);
 
 				if (EncryptionAlgorithm.TripleDes == algorithm || EncryptionAlgorithm.Rijndael == algorithm)
@@ -296,8 +292,8 @@ namespace Root.Text
 					vecIV = System.Text.Encoding.ASCII.GetBytes(sIV);
 				}
 
-				aes.IV = vecIV;
-				decryptedText = aes.Decrypt(encData, byteKey);
+				decryptor.IV = vecIV;
+				decryptedText = decryptor.Decrypt(encData, byteKey);
 
 				return System.Text.Encoding.Default.GetString(decryptedText);
 			}
@@ -332,7 +328,7 @@ namespace Root.Text
 
 			try
 			{
-				Decryptor aes = new Decryptor(algorithm);
+				Decryptor decryptor = new Decryptor(algorithm);
 				byte[] encData = Convert.FromBase64String(sCipherText);
 
 				if (EncryptionAlgorithm.TripleDes == algorithm || EncryptionAlgorithm.Rijndael == algorithm)
@@ -354,8 +350,8 @@ namespace Root.Text
 					vecIV = System.Text.Encoding.ASCII.GetBytes(sIV);
 				}
 
-				aes.IV = vecIV;
-				decryptedText = aes.Decrypt(encData, byteKey);
+				decryptor.IV = vecIV;
+				decryptedText = decryptor.Decrypt(encData, byteKey);
 
 				return System.Text.Encoding.Default.GetString(decryptedText);
 			}
@@ -462,21 +458,21 @@ namespace Root.Text
 
 				CryptoStream encStream = null;
 
-				ICryptoTransform aesProvider = null;
+				ICryptoTransform cryptoTransform = null;
 				
 				switch (Direction)
 				{
 					case CryptoAction.actionEncrypt:
-						EncryptTransformer aesEncryptTransformer = new EncryptTransformer(algorithm);
-						aesEncryptTransformer.IV = byteIV;
-						aesProvider = aesEncryptTransformer.GetCryptoServiceProvider(bytesKey);
-						encStream = new CryptoStream(fout, aesProvider, CryptoStreamMode.Write);
+						EncryptTransformer encryptTransformer = new EncryptTransformer(algorithm);
+						encryptTransformer.IV = byteIV;
+						cryptoTransform = encryptTransformer.GetCryptoServiceProvider(bytesKey);
+						encStream = new CryptoStream(fout, cryptoTransform, CryptoStreamMode.Write);
 						break;
 					case CryptoAction.actionDecrypt:
-						DecryptTransformer aesDecryptTransformer = new DecryptTransformer(algorithm);
-						aesDecryptTransformer.IV = byteIV;
-						aesProvider = aesDecryptTransformer.GetCryptoServiceProvider(bytesKey);
-						encStream = new CryptoStream(fout, aesProvider, CryptoStreamMode.Write);
+						DecryptTransformer decryptTransformer = new DecryptTransformer(algorithm);
+						decryptTransformer.IV = byteIV;
+						cryptoTransform = decryptTransformer.GetCryptoServiceProvider(bytesKey);
+						encStream = new CryptoStream(fout, cryptoTransform, CryptoStreamMode.Write);
 						break;
 				}
 
