@@ -17,7 +17,7 @@ namespace Root.Text
 
         public int InStrN(string cSearchFor, string cSearchIn, int nOccurence)
         {
-            return __at(cSearchFor, cSearchIn, nOccurence, 1); 
+            return NthOccurrence(cSearchFor, cSearchIn, nOccurence, 1); 
         }
 
         public int InStrRevN(string cSearchFor, string cSearchIn)
@@ -27,10 +27,10 @@ namespace Root.Text
 
         public int InStrRevN(string cSearchFor, string cSearchIn, int nOccurence)
         {
-            return __at(cSearchFor, cSearchIn, nOccurence, 0); 
+            return NthOccurrence(cSearchFor, cSearchIn, nOccurence, 0); 
         }
 
-		private int __at(string cSearchFor, string cSearchIn, 
+		private int NthOccurrence(string cSearchFor, string cSearchIn, 
                          int nOccurence, int nMode)
 		{
 			int i = 0;
@@ -105,8 +105,8 @@ namespace Root.Text
 				return cFileNameWithPath;
 			}
 
-			char[] charSaperator = {'\\'};
-			string [] aPath = cFileNameWithPath.Split(charSaperator);
+			char[] charSeparator = {'\\'};
+			string [] aPath = cFileNameWithPath.Split(charSeparator);
             
 			string cParPath = aPath [0] + "\\...";
 			int nParPath    = aPath [0].Length + 4;
