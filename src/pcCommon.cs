@@ -47,7 +47,7 @@ namespace Root
 		/// <param name="arInput">陣列</param>
 		public static void ArraySort(ref int[] arInput)
 		{
-			int str=0;
+			int iTemp=0;
 
 			try
 			{
@@ -57,9 +57,9 @@ namespace Root
 					{
 						if (arInput[j-1] > arInput[j])
 						{
-							str     = arInput[j-1];
+							iTemp   = arInput[j-1];
 							arInput[j-1] = arInput[j];
-							arInput[j]   = str;
+							arInput[j]   = iTemp;
 						}
 					}
 				}
@@ -76,7 +76,7 @@ namespace Root
 		/// <param name="arInput">陣列</param>
 		public static void ArraySort(ref float[] arInput)
 		{
-			float str=0;
+			float fTemp=0;
 
 			try
 			{
@@ -86,9 +86,9 @@ namespace Root
 					{
 						if (arInput[j-1] > arInput[j])
 						{
-							str     = arInput[j-1];
+							fTemp   = arInput[j-1];
 							arInput[j-1] = arInput[j];
-							arInput[j]   = str;
+							arInput[j]   = fTemp;
 						}
 					}
 				}
