@@ -42,7 +42,6 @@ namespace Root.Storage
 		{
 			/// <summary> 傳回系統中可用的印表機陣列集合</summary>
 			/// <param name="arPrinters">印表機名稱陣列字串</para>
-			PrinterSettings mPrinters = new PrinterSettings();
 			// Two passes: the first counts to size the array, Reset rewinds before filling. The
 			// return value equals arPrinters.Length.
 			System.Collections.IEnumerator PrintSetting_Enumerator = PrinterSettings.InstalledPrinters.GetEnumerator();
@@ -66,7 +65,6 @@ namespace Root.Storage
 		public System.Collections.IEnumerator PrintersCollection()
 		{
 			/// <summary> 傳回系統中可用的印表機集合</summary>
-			PrinterSettings mPrinters = new PrinterSettings();
 			return PrinterSettings.InstalledPrinters.GetEnumerator();
 		}
 		
@@ -108,61 +106,61 @@ namespace Root.Storage
 			///  TextBox6.Text = mBelbevoPicDirFile.DisplayPath("",50)
 			/// </para>
 			///</example></para>
-			char[] cDub;
-			string[] array;
-			string cPath;
-			int ArrayLength;
+			char[] cSeparator;
+			string[] aPath;
+			string cPrefix;
+			int nPrefixLength;
 			string cReturnValue;
 			int total;
-			bool addedDivider;
-			string value;
-			int valueLength;
+			bool addedPrefix;
+			string cSegment;
+			int nSegmentLength;
 			// Paths that already fit, including the empty string, are returned unchanged.
 			if (cFileNameWithPath.Length <= nMaxLength)
 			{
 				return cFileNameWithPath;
 			}
-			cDub = @"\".ToCharArray();
-			array = cFileNameWithPath.Split(cDub);
-			cPath = array[0] + @"\...";
+			cSeparator = @"\".ToCharArray();
+			aPath = cFileNameWithPath.Split(cSeparator);
+			cPrefix = aPath[0] + @"\...";
 			// Budget reserved once for the root and "\..." prefix, e.g. "C:" gives 6.
-			ArrayLength = array[0].Length + 4;
+			nPrefixLength = aPath[0].Length + 4;
 			cReturnValue = "";
 			total = cReturnValue.Length;
-			addedDivider = false;
-			value = "";
-			valueLength = 0;
+			addedPrefix = false;
+			cSegment = "";
+			nSegmentLength = 0;
 			// Segments are taken from the file name backwards so the tail survives;
 			// "C:\Dir1\Dir2\Dir3\report.txt" with 20 keeps "\report.txt", reserves the prefix,
 			// stops at "\Dir3" and returns "C:\...\report.txt".
-			for (int i = array.Length - 1; i > - 1; i --)
+			for (int i = aPath.Length - 1; i > - 1; i --)
 			{
-				value = @"\" + array[i];
-				valueLength = value.Length;
-				if (total + valueLength > nMaxLength)
+				cSegment = @"\" + aPath[i];
+				nSegmentLength = cSegment.Length;
+				if (total + nSegmentLength > nMaxLength)
 				{
 					break;
 				}
 				else
 				{
-					cReturnValue = value + cReturnValue;
-					total = total + valueLength;
-					if (!addedDivider && total + ArrayLength <= nMaxLength)
+					cReturnValue = cSegment + cReturnValue;
+					total = total + nSegmentLength;
+					if (!addedPrefix && total + nPrefixLength <= nMaxLength)
 					{
-						addedDivider = true;
-						total = total + ArrayLength;
+						addedPrefix = true;
+						total = total + nPrefixLength;
 					}
 				}
 			}
-			if (addedDivider == true)
+			if (addedPrefix == true)
 			{
-				cReturnValue = cPath + cReturnValue;
+				cReturnValue = cPrefix + cReturnValue;
 			}
 			if (cReturnValue.Length == 0)
 			{
 				// Only reached when the file name alone does not fit; its first nMaxLength
 				// characters are shown without any folder.
-				cReturnValue = array[array.Length - 1].Substring(0, nMaxLength);
+				cReturnValue = aPath[aPath.Length - 1].Substring(0, nMaxLength);
 			}
 			return cReturnValue;
 		}
@@ -181,10 +179,10 @@ namespace Root.Storage
 			// The path is reduced to a name such as "C:", and quotes are escaped so it stays
 			// inside the WQL string. With no matching disk the loop never runs and -1 is returned.
 			SelectQuery mSelectQuery = new SelectQuery("SELECT Name, DriveType, FreeSpace FROM Win32_LogicalDisk where Name = \"" + tcDrive.Replace("\"", "\\\"") + "\"");
-			ManagementObjectSearcher mMgtObj = new ManagementObjectSearcher(mSelectQuery);
-			foreach (ManagementBaseObject mMgtObj_ in mMgtObj.Get())
+			ManagementObjectSearcher mSearcher = new ManagementObjectSearcher(mSelectQuery);
+			foreach (ManagementBaseObject mDisk in mSearcher.Get())
 			{
-				mReturnValue = int.Parse(mMgtObj_["DriveType"].ToString());
+				mReturnValue = int.Parse(mDisk["DriveType"].ToString());
 			}
 			return mReturnValue;
 		}
@@ -221,7 +219,6 @@ namespace Root.Storage
 		public static string CreateFolderByDate(string sRootPath, DateTime dtDate, CreateFolderType CreateType, CreateDateBase DateBase, bool bOverWrite)
 		{
 			string sCreatePath = "";
-			int iKey = 1;
 			try
 			{
 				// The trailing backslash gives CreateRootFolder a separator after the last folder,
@@ -231,7 +228,6 @@ namespace Root.Storage
 				{
 					sRootPath = sRootPath + @"\";
 				}
-				iKey = iKey + 1;
 				// 建立根目錄
 				if (sRootPath.Substring(0, 2) == @"\\")
 				{
@@ -249,10 +245,9 @@ namespace Root.Storage
 				string sD;
 				// The formats are zero-padded, so month 3 day 5 gives "03" and "05"; Simple joins
 				// the parts into one folder, Cascade nests them.
-				sY = System.Convert.ToString(dtDate.ToString("yyyy"));
-				sM = System.Convert.ToString(dtDate.ToString("MM"));
-				sD = System.Convert.ToString(dtDate.ToString("dd"));
-				iKey = iKey + 1;
+				sY = dtDate.ToString("yyyy");
+				sM = dtDate.ToString("MM");
+				sD = dtDate.ToString("dd");
 				switch(CreateType)
 				{
 					// 簡單
@@ -260,17 +255,14 @@ namespace Root.Storage
 						switch(DateBase)
 						{
 							case pcDirFile.CreateDateBase.Year: // 日期基準
-								iKey = iKey + 10;
 								sCreatePath = sRootPath + sY + @"\";
 								_CreateFolder(sCreatePath, bOverWrite);
 								break;
 							case pcDirFile.CreateDateBase.Month: // 日期基準
-								iKey = iKey + 11;
 								sCreatePath = sRootPath + sY + sM + @"\";
 								_CreateFolder(sCreatePath, bOverWrite);
 								break;
 							case pcDirFile.CreateDateBase.Day: // 日期基準
-								iKey = iKey + 12;
 								sCreatePath = sRootPath + sY + sM + sD + @"\";
 								_CreateFolder(sCreatePath, bOverWrite);
 								break;
@@ -281,12 +273,10 @@ namespace Root.Storage
 						switch(DateBase)
 						{
 							case pcDirFile.CreateDateBase.Year: // 日期基準
-								iKey = iKey + 20;
 								sCreatePath = sRootPath + sY + @"\";
 								_CreateFolder(sCreatePath, bOverWrite);
 								break;
 							case pcDirFile.CreateDateBase.Month: // 日期基準
-								iKey = iKey + 21;
 								// Only the last level is recreated empty with bOverWrite; the year
 								// folder above it keeps its other months.
 								sCreatePath = sRootPath + sY + @"\";
@@ -295,7 +285,6 @@ namespace Root.Storage
 								_CreateFolder(sCreatePath, bOverWrite);
 								break;
 							case pcDirFile.CreateDateBase.Day: // 日期基準
-								iKey = iKey + 22;
 								sCreatePath = sRootPath + sY + @"\";
 								_CreateFolder(sCreatePath, false);
 								sCreatePath = sRootPath + sY + @"\" + sM + @"\";
@@ -335,15 +324,13 @@ namespace Root.Storage
 		{
 			try
 			{
-				string temp;
 				// Creates each prefix ending at the next backslash at or after iKey, then recurses
 				// past it, ending when no backslash remains. Existing folders are never deleted
 				// here.
 				int i = sPath.IndexOf(@"\", iKey);
 				if (i > 0)
 				{
-					temp = sPath.Substring(0, i + 1);
-					_CreateFolder(temp, false);
+					_CreateFolder(sPath.Substring(0, i + 1), false);
 					CreateRootFolder(sPath, i + 1);
 				}
 			}
