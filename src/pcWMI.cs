@@ -193,23 +193,23 @@ namespace Root
 
                 ManagementBaseObject inParams =
                         classInstance.GetMethodParameters("Create");
-                ManagementClass tClass =
+                ManagementClass startupClass =
                     new ManagementClass("WIN32_ProcessStartup");
-                tClass.Scope = scope;
-                tClass["ShowWindow"] = 1;  //ShowWindow=1 is SW_SHOWNORMAL, so standard
+                startupClass.Scope = scope;
+                startupClass["ShowWindow"] = 1;  //ShowWindow=1 is SW_SHOWNORMAL, so standard
                 //window behaviour is maintained
 
                 inParams["CommandLine"] = sExecuteFilePath;
-                inParams["ProcessStartupInformation"] = tClass;
+                inParams["ProcessStartupInformation"] = startupClass;
 
                 ManagementBaseObject outParams = classInstance.InvokeMethod("Create", inParams, null);
-                int processId = int.Parse(outParams["returnValue"].ToString());
+                int iReturnValue = int.Parse(outParams["returnValue"].ToString());
 		  
 			
-			    Console.WriteLine("process returned: " + processId );
+			    Console.WriteLine("process returned: " + iReturnValue );
                 Console.WriteLine("Process ID: " + outParams["processId"]);
 				
-				if (processId == 0)
+				if (iReturnValue == 0)
 				{
 					return true;
 				}
@@ -221,7 +221,7 @@ namespace Root
 			}
 			catch (Exception e)
 			{
-				Console.WriteLine( e.Message.ToString());
+				Console.WriteLine( e.Message);
 				return false;
 			}
 		}
@@ -294,7 +294,7 @@ namespace Root
 			}
 			catch (Exception e)
 			{
-                Console.WriteLine(e.Message.ToString());
+                Console.WriteLine(e.Message);
 				return false; 
 			}
 		}
@@ -359,7 +359,7 @@ namespace Root
             }
             catch (Exception e)
             {
-                Console.WriteLine(e.Message.ToString());
+                Console.WriteLine(e.Message);
                 throw new RootException("/pcCommon/ProcessRunningCount", e.Message);
             }
         }
@@ -373,11 +373,11 @@ namespace Root
                 ObjectQuery oQuery = new ObjectQuery("Select * from Win32_LogicalDisk");
                 ManagementObjectSearcher moSearcher = new ManagementObjectSearcher(msScope, oQuery);
                 ManagementObjectCollection moCollection = moSearcher.Get();
-                foreach (ManagementObject moVariable in moCollection)
+                foreach (ManagementObject moDisk in moCollection)
                 {
-                    Console.WriteLine(moVariable.Properties["Caption"].Value + " : " + moVariable.Properties["Name"].Value);
+                    Console.WriteLine(moDisk.Properties["Caption"].Value + " : " + moDisk.Properties["Name"].Value);
 
-                    sLogicalDrive += "," + moVariable.Properties["Caption"].Value;
+                    sLogicalDrive += "," + moDisk.Properties["Caption"].Value;
                 }
 
                 if (sLogicalDrive != "")
@@ -392,7 +392,7 @@ namespace Root
             }
             catch (Exception e)
             {
-                Console.WriteLine(e.Message.ToString() );
+                Console.WriteLine(e.Message );
                 return null;
             }
         }
@@ -431,7 +431,7 @@ namespace Root
             }
             catch (Exception e)
             {
-                Console.WriteLine(e.Message.ToString());
+                Console.WriteLine(e.Message);
 
                 return null;
             }
