@@ -15,18 +15,18 @@ namespace Root
             try
             {
                 //宣告一個新的 XML Document
-                XmlDocument webConfigDoc = new XmlDocument();
-                webConfigDoc.XmlResolver = null;
+                XmlDocument xmlDoc = new XmlDocument();
+                xmlDoc.XmlResolver = null;
                 //載入指定的 XML 檔案
-                webConfigDoc.Load(sFilePath);
+                xmlDoc.Load(sFilePath);
                 //1.10增
-                XmlNamespaceManager nsmgr = new XmlNamespaceManager(webConfigDoc.NameTable);
+                XmlNamespaceManager nsmgr = new XmlNamespaceManager(xmlDoc.NameTable);
                 //選取根節點下符合路徑地資料
                 tNode =
-                        webConfigDoc.DocumentElement.SelectSingleNode(sXPath, nsmgr);
+                        xmlDoc.DocumentElement.SelectSingleNode(sXPath, nsmgr);
 
                 //釋出記憶體
-                webConfigDoc = null;
+                xmlDoc = null;
             }
             catch (System.Xml.XPath.XPathException e)
             {
@@ -45,18 +45,18 @@ namespace Root
             try
             {
                 //宣告一個新的 XML Document
-                XmlDocument webConfigDoc = new XmlDocument();
-                webConfigDoc.XmlResolver = null;
+                XmlDocument xmlDoc = new XmlDocument();
+                xmlDoc.XmlResolver = null;
                 //載入指定的 XML 檔案
-                webConfigDoc.Load(sFilePath);
+                xmlDoc.Load(sFilePath);
 
-                XmlNamespaceManager nsmgr = new XmlNamespaceManager(webConfigDoc.NameTable);
+                XmlNamespaceManager nsmgr = new XmlNamespaceManager(xmlDoc.NameTable);
                 nsmgr.AddNamespace(sPrefix, sURL);
 
                 //選取根節點下符合路徑地資料
-                tNode = webConfigDoc.DocumentElement.SelectSingleNode(sXPath, nsmgr);
+                tNode = xmlDoc.DocumentElement.SelectSingleNode(sXPath, nsmgr);
                 //釋出記憶體
-                webConfigDoc = null;
+                xmlDoc = null;
             }
             catch (System.Xml.XPath.XPathException e)
             {
@@ -76,17 +76,17 @@ namespace Root
             try
             {
                 //宣告一個新的 XML Document
-                XmlDocument webConfigDoc = new XmlDocument();
-                webConfigDoc.XmlResolver = null;
+                XmlDocument xmlDoc = new XmlDocument();
+                xmlDoc.XmlResolver = null;
                 //載入指定的 XML 檔案
-                webConfigDoc.Load(sFilePath);
+                xmlDoc.Load(sFilePath);
                 //1.10增
-                XmlNamespaceManager nsmgr = new XmlNamespaceManager(webConfigDoc.NameTable);
+                XmlNamespaceManager nsmgr = new XmlNamespaceManager(xmlDoc.NameTable);
                 //選取根節點下符合路徑地資料
                 tNode =
-                    webConfigDoc.DocumentElement.SelectSingleNode(sXPath, nsmgr);
+                    xmlDoc.DocumentElement.SelectSingleNode(sXPath, nsmgr);
                 //釋出記憶體
-                webConfigDoc = null;
+                xmlDoc = null;
             }
             catch (System.Xml.XPath.XPathException e)
             {
@@ -106,17 +106,17 @@ namespace Root
             try
             {
                 //宣告一個新的 XML Document
-                XmlDocument webConfigDoc = new XmlDocument();
-                webConfigDoc.XmlResolver = null;
+                XmlDocument xmlDoc = new XmlDocument();
+                xmlDoc.XmlResolver = null;
                 //載入指定的 XML 檔案
-                webConfigDoc.Load(sFilePath);
+                xmlDoc.Load(sFilePath);
                 //1.10增
-                XmlNamespaceManager nsmgr = new XmlNamespaceManager(webConfigDoc.NameTable);
+                XmlNamespaceManager nsmgr = new XmlNamespaceManager(xmlDoc.NameTable);
                 nsmgr.AddNamespace(sPrefix, sURL);
                 //選取根節點下符合路徑地資料
-                tNode = webConfigDoc.DocumentElement.SelectSingleNode(sXPath, nsmgr);
+                tNode = xmlDoc.DocumentElement.SelectSingleNode(sXPath, nsmgr);
                 //釋出記憶體
-                webConfigDoc = null;
+                xmlDoc = null;
             }
             catch (System.Xml.XPath.XPathException e)
             {
