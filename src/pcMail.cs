@@ -228,7 +228,7 @@ namespace Root
                     foreach (string sFile in this._sAttachFiles.Split(sSplitChar))
                     {
                         mailAttach = new MailAttachment(sFile);
-                        mailMessage.Attachments.Add((MailAttachment)mailAttach);
+                        mailMessage.Attachments.Add(mailAttach);
                         mailAttach = null;
                     }
                 }
