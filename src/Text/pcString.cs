@@ -268,10 +268,9 @@ namespace Root.Text
 
         public static bool IsDateTime(string sInputV)
         {
-            DateTime dOut = new DateTime();
             try
             {
-                dOut = DateTime.Parse(sInputV);
+                DateTime.Parse(sInputV);
                 return true;
             }
             catch
